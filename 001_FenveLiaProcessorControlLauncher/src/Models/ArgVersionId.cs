@@ -1,0 +1,11 @@
+namespace FenveLia.ProcessorControl.Launcher.Models
+{
+    /// <summary>
+    /// Which command line a control program takes.
+    /// </summary>
+    public enum ArgVersionId
+    {
+        Legacy,
+        Ver1,
+    }
+}
