@@ -14,9 +14,9 @@ namespace FenveLia.ProcessorControl.Launcher.Models
         [JsonFormatter(typeof(IpAddressFormatter))]
         public IPAddress Address { get; set; }
 
-        [DataMember(Name = "controlPort")] public int ControlPort { get; set; } = 55000;
+        [DataMember(Name = "controlPort")] public int ControlPort { get; set; } = 57000;
 
-        [DataMember(Name = "httpPort")] public int HttpPort { get; set; } = 57000;
+        [DataMember(Name = "httpPort")] public int HttpPort { get; set; } = 55000;
 
         [DataMember(Name = "name")]
         public string Name { get; set; }
