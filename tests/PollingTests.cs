@@ -96,12 +96,20 @@ namespace Tests
             using (other)
             using (var answering = Polled(port, true))
             using (var silent = Polled(FreePort(), true))
+            using (var unpingable = new GuiStartupConfiguration { Address = IPAddress.IPv6Loopback, UsePort = true, HttpPort = FreePort() })
             {
                 answering.StartPolling();
                 silent.StartPolling();
+                unpingable.StartPolling();
                 WaitFor(() => answering.State == UnitState.ConfigNotFound);
 
                 Assert.Equal(UnitState.Searching, silent.State);
+
+                // Mono's ping throws for an IPv6 address, as Windows' does with no network: that is
+                // no answer, and polling goes on, so a unit that was Active goes back to Searching.
+                WaitFor(() => unpingable.State == UnitState.Searching);
+                unpingable.State = UnitState.Active;
+                WaitFor(() => unpingable.State == UnitState.Searching);
             }
         }
     }

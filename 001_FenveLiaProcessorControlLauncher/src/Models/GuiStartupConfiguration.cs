@@ -191,7 +191,16 @@ namespace FenveLia.ProcessorControl.Launcher.Models
             {
                 using (var ping = new Ping())
                 {
-                    var reply = await ping.SendPingAsync(address, 500);
+                    // A ping that throws, e.g. with no network, counts as unanswered.
+                    PingReply reply;
+                    try
+                    {
+                        reply = await ping.SendPingAsync(address, 500);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     if (reply.Status != IPStatus.Success) continue;
                     pingSuccess = true;
                     break;
