@@ -95,6 +95,10 @@ namespace Tests
                 Assert.Equal(new[] { "--address", "127.0.0.1", "--port", "57000" }, Run(unit, programs[0]));
                 Assert.Equal(new[] { "--address", "127.0.0.1", "--port", "57000", "--option", "say \"hi\"", "--name", "rack \"A\"" },
                     Run(unit, programs[1]));
+
+                // A program that cannot be started leaves the unit Active, to be started again.
+                RunExe.RunCommand(Path.Combine(TestData.Folder, "missing.exe"), unit, programs[0].ArgVersion);
+                Assert.Equal(UnitState.Active, unit.State);
             }
         }
     }

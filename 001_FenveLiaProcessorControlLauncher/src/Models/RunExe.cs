@@ -68,17 +68,19 @@ namespace FenveLia.ProcessorControl.Launcher.Models
 				{
 					//ここで状態を戻す
 					storage.State = UnitState.Active;
+					process.Dispose();
 				};
 				
 				//ウィンドウを開く
 				storage.State = UnitState.GuiOpen;
-				// If Start throws, the process is disposed but the state has already been set to
-				// GuiOpen, and the exception is swallowed.
+				// If Start throws, the process is disposed and the unit is set back to Active, so
+				// the program can be started again.
 				process.Start();
 			}
 			catch
 			{
 				process?.Dispose();
+				current.State = UnitState.Active;
 			}
 		}
     }
