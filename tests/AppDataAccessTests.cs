@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EmptiedOrMalformedListGivesAnEmptyList()
+        public void EmptiedOrMalformedListGivesAnEmptyListAndMalformedFileIsKept()
         {
             var appData = TestData.NewAppData();
             appData.RestoreCollection(new[] { Unit(1, "127.0.0.1") });
@@ -75,6 +75,13 @@ namespace Tests
 
             File.WriteAllText(TestData.UnitListTemporary, "[{\"address\": \"127.0.0.1\",");
             Assert.Empty(appData.Initialize());
+
+            // A malformed unitlist.json is kept as it is on exit.
+            File.Delete(TestData.UnitListTemporary);
+            File.WriteAllText(TestData.UnitList, "[{\"address\": \"127.0.0.1\",");
+            Assert.Empty(appData.Initialize());
+            appData.ApplicationExit(new ReactiveCollection<GuiStartupConfiguration>());
+            Assert.Equal("[{\"address\": \"127.0.0.1\",", File.ReadAllText(TestData.UnitList));
         }
 
         [Fact]

@@ -55,8 +55,9 @@ namespace FenveLia.ProcessorControl.Launcher.Models
             {
                 settings.AddRange(GetList(UnitListPath));
                 // When only the main file exists, its contents are copied into the temporary file,
-                // so edits during the session go there.
-                RestoreCollection(settings);
+                // so edits during the session go there. An empty result, as from a malformed file,
+                // is not copied, so exit leaves the main file as it is.
+                if (settings.Count > 0) RestoreCollection(settings);
             }
 
             return settings;
@@ -204,7 +205,15 @@ namespace FenveLia.ProcessorControl.Launcher.Models
             {
                 // Utf8Json maps JSON objects to dictionaries keyed by property name, so item[...]
                 // below throws if the key is absent.
-                var json = JsonSerializer.Deserialize<List<dynamic>>(File.ReadAllBytes(dialog.FileName));
+                List<dynamic> json;
+                try
+                {
+                    json = JsonSerializer.Deserialize<List<dynamic>>(File.ReadAllBytes(dialog.FileName));
+                }
+                catch
+                {
+                    return null;
+                }
                 bool isRemoteIpAddress;
                 try
                 {
