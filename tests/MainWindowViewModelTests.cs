@@ -82,6 +82,20 @@ namespace Tests
             PollingOutlivesTheTest();
             var row = _viewModel.GuiStartupConfigurationCollection[1];
             _viewModel.CurrentRowItem = row;
+            // The context menu's Edit entry runs this; the menu itself is WPF.
+            void Edit() => typeof(MainWindowViewModel).GetMethod("EditUnitNotificationExecute", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(_viewModel, null);
+
+            // A cancelled edit polls the row again: the unit that starts answering meanwhile makes it Active.
+            HttpListener unit = null;
+            _dialogs.User = dialog =>
+            {
+                unit = PollingTests.StartUnit(row.HttpPort);
+                ((UnitEditorViewModel)dialog).CancelCommand.Execute();
+            };
+            Edit();
+            using (unit) PollingTests.WaitFor(() => row.State == UnitState.Active);
+
             _dialogs.User = dialog =>
             {
                 var editor = (UnitEditorViewModel)dialog;
@@ -91,9 +105,7 @@ namespace Tests
                 editor.OkCommand.Execute();
             };
 
-            // The context menu's Edit entry runs this; the menu itself is WPF.
-            typeof(MainWindowViewModel).GetMethod("EditUnitNotificationExecute", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(_viewModel, null);
+            Edit();
 
             Assert.Same(row, _viewModel.GuiStartupConfigurationCollection[1]);
             Assert.Equal(IPAddress.Parse("127.0.0.9"), row.Address);

@@ -110,10 +110,13 @@ namespace FenveLia.ProcessorControl.Launcher.ViewModels
 				// untouched.
 				if (response == null) return;
 					
-				// Import replaces the whole list: clear first, then add. Each of these steps fires
-				// the renumbering handlers, and the result is saved again at the end.
+				// Import replaces the whole list: the old units stop polling and are cleared, then the
+				// new ones are added and polled if polling is enabled. Clearing and adding fire the
+				// renumbering handlers, and the result is saved again at the end.
+				GuiStartupConfigurationCollection.ForEach(item => item.Dispose());
 				GuiStartupConfigurationCollection.ClearOnScheduler();
 				GuiStartupConfigurationCollection.AddRangeOnScheduler(response);
+				if (EnablePolling.Value) response.ForEach(item => item.StartPolling());
 				AppData.RestoreCollection(GuiStartupConfigurationCollection);
 			});
 
@@ -282,10 +285,13 @@ namespace FenveLia.ProcessorControl.Launcher.ViewModels
 		        }}
 	        }, result =>
 	        {
-		        // On cancel, or with no result, polling for the edited unit stays stopped until
-		        // PollingStart runs again.
-		        if (result.Result != ButtonResult.OK) return;
-				if (!result.Parameters.TryGetValue("result", out GuiStartupConfiguration response)) return;
+		        // On cancel, or with no result, the unit is left as it was and polled again if
+		        // polling is enabled.
+		        if (result.Result != ButtonResult.OK || !result.Parameters.TryGetValue("result", out GuiStartupConfiguration response))
+		        {
+			        if (EnablePolling.Value) CurrentRowItem.StartPolling();
+			        return;
+		        }
 
 		        // Only the address, name and port fields are copied, so the row object keeps its
 		        // identity and its state.
