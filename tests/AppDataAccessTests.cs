@@ -68,20 +68,21 @@ namespace Tests
         [Fact]
         public void EmptiedOrMalformedListGivesAnEmptyListAndMalformedFileIsKept()
         {
+            const string malformed = "[{\"address\": \"127.0.0.1\",";
             var appData = TestData.NewAppData();
             appData.RestoreCollection(new[] { Unit(1, "127.0.0.1") });
             appData.RemoveTemporary();
             Assert.Empty(appData.Initialize());
 
-            File.WriteAllText(TestData.UnitListTemporary, "[{\"address\": \"127.0.0.1\",");
+            File.WriteAllText(TestData.UnitListTemporary, malformed);
             Assert.Empty(appData.Initialize());
 
             // A malformed unitlist.json is kept as it is on exit.
             File.Delete(TestData.UnitListTemporary);
-            File.WriteAllText(TestData.UnitList, "[{\"address\": \"127.0.0.1\",");
+            File.WriteAllText(TestData.UnitList, malformed);
             Assert.Empty(appData.Initialize());
             appData.ApplicationExit(new ReactiveCollection<GuiStartupConfiguration>());
-            Assert.Equal("[{\"address\": \"127.0.0.1\",", File.ReadAllText(TestData.UnitList));
+            Assert.Equal(malformed, File.ReadAllText(TestData.UnitList));
         }
 
         [Fact]

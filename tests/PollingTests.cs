@@ -96,10 +96,11 @@ namespace Tests
             using (other)
             using (var answering = Polled(port, true))
             using (var silent = Polled(FreePort(), true))
-            using (var unpingable = new GuiStartupConfiguration { Address = IPAddress.IPv6Loopback, UsePort = true, HttpPort = FreePort() })
+            using (var unpingable = Polled(FreePort(), true))
             {
                 answering.StartPolling();
                 silent.StartPolling();
+                unpingable.Address = IPAddress.IPv6Loopback;
                 unpingable.StartPolling();
                 WaitFor(() => answering.State == UnitState.ConfigNotFound);
 
