@@ -61,18 +61,17 @@ namespace FenveLia.ProcessorControl.Launcher.Models
 				};
 
 				//非同期
-				var storage = current;
 				// The unit is set back to Active when the program exits. Exited is raised on a
 				// worker thread, not the UI thread.
 				process.Exited += (sender, e) =>
 				{
 					//ここで状態を戻す
-					storage.State = UnitState.Active;
+					current.State = UnitState.Active;
 					process.Dispose();
 				};
 				
 				//ウィンドウを開く
-				storage.State = UnitState.GuiOpen;
+				current.State = UnitState.GuiOpen;
 				// If Start throws, the process is disposed and the unit is set back to Active, so
 				// the program can be started again.
 				process.Start();
