@@ -33,12 +33,11 @@ namespace FenveLia.ProcessorControl.Launcher.Models
                     }
                     else
                     {
-                        var protocol = ConfigurationDictionary[gui.Id];
-                        var key = gui.Protocol;
-                        if (!protocol.ContainsKey(key))
-                            ConfigurationDictionary[gui.Id].Add(key, new List<GuiConfiguration> {gui});
+                        var protocols = ConfigurationDictionary[gui.Id];
+                        if (!protocols.ContainsKey(gui.Protocol))
+                            protocols.Add(gui.Protocol, new List<GuiConfiguration> {gui});
                         else
-                            ConfigurationDictionary[gui.Id][key].Add(gui);
+                            protocols[gui.Protocol].Add(gui);
                     }
                 });
             // Sorting after all files are read fixes the order of the version submenu.

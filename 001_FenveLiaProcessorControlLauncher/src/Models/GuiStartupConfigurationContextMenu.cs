@@ -100,14 +100,14 @@ namespace FenveLia.ProcessorControl.Launcher.Models
 
             if (!info.ConfigurationDictionary.ContainsKey(current.Id))
                 return null;
-            var protocol = info.ConfigurationDictionary[current.Id];
-            if (!protocol.ContainsKey(current.Protocol))
+            var protocols = info.ConfigurationDictionary[current.Id];
+            if (!protocols.ContainsKey(current.Protocol))
                 return null;
-            var list = protocol[current.Protocol];
+            var list = protocols[current.Protocol];
             var cmd = new ReactiveCommand<GuiConfiguration>();
-            cmd.Subscribe(path =>
+            cmd.Subscribe(gui =>
             {
-                RunExe.RunCommand(path.ExePath, current, path.ArgVersion);
+                RunExe.RunCommand(gui.ExePath, current, gui.ArgVersion);
             });
             var topItem = new MenuItem {Header = "Start Control GUI"};
             list.ForEach(item =>

@@ -164,9 +164,9 @@ namespace FenveLia.ProcessorControl.Launcher.ViewModels
 				        return;
 			        }
                     
-			        var path = GuiConfigurationComplex.ConfigurationDictionary[CurrentRowItem.Id];
+			        var protocols = GuiConfigurationComplex.ConfigurationDictionary[CurrentRowItem.Id];
 			         
-			        if (!path.ContainsKey(CurrentRowItem.Protocol))
+			        if (!protocols.ContainsKey(CurrentRowItem.Protocol))
 			        {
 				        DialogService.ShowDialog("NotifyMessageBox", new DialogParameters
 				        {
@@ -179,12 +179,9 @@ namespace FenveLia.ProcessorControl.Launcher.ViewModels
 				        return;
 			        }
 
-			        var info = path[CurrentRowItem.Protocol][0];
+			        var gui = protocols[CurrentRowItem.Protocol][0];
 
-			        var targetPath = info.ExePath;
-			        var argVersion = info.ArgVersion;
-			        
-			        RunExe.RunCommand(targetPath, CurrentRowItem, argVersion);
+			        RunExe.RunCommand(gui.ExePath, CurrentRowItem, gui.ArgVersion);
 			        break;
 		        }
 		        // A unit whose program is already running gets a warning and is not started a
