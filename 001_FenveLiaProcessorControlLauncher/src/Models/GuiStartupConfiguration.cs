@@ -136,12 +136,12 @@ namespace FenveLia.ProcessorControl.Launcher.Models
         /// Fetches the unit's configuration once per polling session; IsDataGot short-circuits
         /// later calls until a ping fails or polling restarts.
         /// </summary>
-        private async Task PingSuccess(string address, bool useNat, int natPort, CancellationToken token)
+        private async Task PingSuccess(string uri, bool useNat, int natPort, CancellationToken token)
         {
             if (IsDataGot) return;
             try
             {
-                var res = await HttpClientInstance.Get.Client.GetAsync(address, token);
+                var res = await HttpClientInstance.Get.Client.GetAsync(uri, token);
                 // A non-success response is final for this session: IsDataGot stops further
                 // requests while the unit keeps answering pings.
                 if (!res.IsSuccessStatusCode)
